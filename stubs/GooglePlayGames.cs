@@ -19,12 +19,12 @@ namespace UnityEngine.SocialPlatforms
         public static bool refuseSignIn;
         public bool authenticated;
 
-        public void Authenticate(Action<bool> callback)
-        {
+        // The service answers on the next frame.
+        public void Authenticate(Action<bool> callback) => EngineLoop.NextFrame(() => {
             authenticated = !refuseSignIn;
             Debug.Log("sign-in: " + (authenticated ? "signed in" : "refused"));
             callback(authenticated);
-        }
+        });
     }
 }
 

@@ -15,6 +15,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object target, double due)> destroyQueue = new List<(Object, double)>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int? sceneToLoad;
         internal static double now;
@@ -38,6 +39,9 @@ namespace UnityEngine
             now += deltaTime;
             Time.time = (float)now;
             Time.frameCount++;
+            var due = nextFrame.ToList();
+            nextFrame.Clear();
+            due.ForEach(Guard);
             var current = behaviours.ToList();
             foreach (var b in current.Where(b => !b.started && Runs(b))) {
                 b.started = true;
@@ -81,10 +85,14 @@ namespace UnityEngine
             foreach (var go in objects.Where(o => o.transform.parent == null).ToList()) { DestroyNow(go); }
             coroutines.Clear();
             destroyQueue.Clear();
+            nextFrame.Clear();
             DG.Tweening.DOTween.KillAll();
         }
 
         internal static void LoadScene(int index) { sceneToLoad = index; }
+
+        /// <summary>Runs the action at the start of the next frame, as a service answers later.</summary>
+        internal static void NextFrame(Action action) => nextFrame.Add(action);
 
         static bool Runs(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
