@@ -23,6 +23,6 @@ public class StageInfoController : MonoBehaviour {
 		// rather than 1h 59m.
 		span = span + TimeSpan.FromMinutes(1);
 		string key2 = LocalizationManager.instance.GetLocalizedValue("STAGE_UNTIL_TIME");
-		this.timeUntil.text = string.Format(key2, span.Hours, span.Minutes);
+		this.timeUntil.text = string.Format(key2, (int)span.TotalHours, span.Minutes);
 	}
 }
