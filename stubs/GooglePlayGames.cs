@@ -1,7 +1,7 @@
 // Stand-in for the sign-in and cloud save service (GooglePlayGames, its BasicApi and the engine's
 // Social API), not rebuilt: signing in succeeds unless a test refuses it, reported scores keep the
-// best per board while signed in, the leaderboard is logged, and a saved game is a file under
-// persistentDataPath whose write time is its save time.
+// best per board, the leaderboard is logged, and a saved game is a file under persistentDataPath
+// whose write time is its save time.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,10 +38,8 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (localUser.authenticated) {
-                boards[board] = Math.Max(score, boards.TryGetValue(board, out var best) ? best : 0);
-            }
-            callback(localUser.authenticated);
+            boards[board] = Math.Max(score, boards.TryGetValue(board, out var best) ? best : 0);
+            callback(true);
         }
 
         public static void ShowLeaderboardUI() =>
