@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using System;
+using System.Globalization;
 
 public class BoostItemController : MonoBehaviour {
 
@@ -20,8 +21,8 @@ public class BoostItemController : MonoBehaviour {
 	void Start () {
 		// Keys are suffixed with the object's name so each button keeps its own times. The
 		// fallback time lies in the past, so with nothing saved both countdowns are already over.
-		timeForRecovery = DateTime.Parse(SaveData.GetString("timeForRecovery" + name, "06/27/2017 01:08:08"));
-		timeForRest = DateTime.Parse(SaveData.GetString("timeForRest" + name, "06/27/2017 01:08:08"));
+		timeForRecovery = DateTime.Parse(SaveData.GetString("timeForRecovery" + name, "06/27/2017 01:08:08"), CultureInfo.InvariantCulture);
+		timeForRest = DateTime.Parse(SaveData.GetString("timeForRest" + name, "06/27/2017 01:08:08"), CultureInfo.InvariantCulture);
 		double recoverySec = recoveryTotalSec - (DateTime.Now - timeForRecovery).TotalSeconds;
 		double restSec = restTotalSec - (DateTime.Now - timeForRest).TotalSeconds;
 
@@ -37,8 +38,8 @@ public class BoostItemController : MonoBehaviour {
 				recoverySec = recoveryTotalSec - (DateTime.Now - timeForRecovery).TotalSeconds;
 				// Fill runs from 1 down to 0 as the countdown ends.
 				recoveryTimer.fillAmount = (float)(recoverySec / recoveryTotalSec);
-				// Minutes and seconds are not zero-padded: 125.7 s shows "2:5".
-				timerText.text = ((int)Math.Floor(recoverySec / 60)).ToString() + ":" + ((int)recoverySec % 60).ToString();
+				// Seconds are zero-padded: 125.7 s shows "2:05".
+				timerText.text = ((int)Math.Floor(recoverySec / 60)).ToString() + ":" + ((int)recoverySec % 60).ToString("00");
 				// When recovery ends, rest starts, and when rest ends, recovery starts again; the
 				// cycle stops only through ResetTimer.
 				if(recoverySec <= 0) { StartRestTimer(); enableRecoveryTimer = false; }
@@ -51,22 +52,22 @@ public class BoostItemController : MonoBehaviour {
 				if(restTimer != null){
 					restTimer.fillAmount = (float)(restSec / restTotalSec);
 				}
-				timerText.text = ((int)Math.Floor(restSec / 60)).ToString() + ":" + ((int)restSec % 60).ToString();
+				timerText.text = ((int)Math.Floor(restSec / 60)).ToString() + ":" + ((int)restSec % 60).ToString("00");
 				if(restSec <= 0) { StartRecoveryTimer(); enableRestTimer = false; }
 			}).AddTo(this.gameObject);
 	}
 
 	public void StartRestTimer() {
 		timeForRest = DateTime.Now;
-		// Saved with ToString and read back with DateTime.Parse, both in the current culture.
-		SaveData.SetString("timeForRest" + name, timeForRest.ToString());
+		// Saved with ToString and read back with DateTime.Parse, both in the invariant culture.
+		SaveData.SetString("timeForRest" + name, timeForRest.ToString(CultureInfo.InvariantCulture));
 		enableRestTimer = true;
 		showTimer();
 	}
 
 	public void StartRecoveryTimer() {
 		timeForRecovery = DateTime.Now;
-		SaveData.SetString("timeForRecovery" + name, timeForRecovery.ToString());
+		SaveData.SetString("timeForRecovery" + name, timeForRecovery.ToString(CultureInfo.InvariantCulture));
 		enableRecoveryTimer = true;
 		showTimer();
 	}
