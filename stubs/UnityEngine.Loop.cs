@@ -37,7 +37,6 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             now += deltaTime;
-            Time.time = (float)now;
             Time.frameCount++;
             var due = nextFrame.ToList();
             nextFrame.Clear();
@@ -77,7 +76,6 @@ namespace UnityEngine
             sceneToLoad = null;
             exceptions.Clear();
             now = 0;
-            Time.time = 0;
         }
 
         static void Clear()
@@ -217,7 +215,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime;
-        public static float time;
         public static int frameCount;
     }
 }

@@ -35,7 +35,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public void PlayOneShot(AudioClip clip) => Debug.Log("sound: " + clip.name);
     }
 
@@ -128,7 +127,6 @@ namespace UnityEngine
         internal static void EndFrame() { down = up = false; }
 
         public static bool GetMouseButtonDown(int button) => down;
-        public static bool GetMouseButton(int button) => held;
         public static bool GetMouseButtonUp(int button) => up;
     }
 
