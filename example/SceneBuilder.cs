@@ -344,9 +344,6 @@ public static class SceneBuilder
         return panel;
     }
 
-    static GameObject Panel(string name, RectTransform parent, bool faded = true, bool shown = false, params Type[] types) =>
-        Panel(name, parent.transform, faded, shown, types);
-
     static Text Label(string name, Transform parent, string text = "")
     {
         var label = Ui<Text>(name, parent);
