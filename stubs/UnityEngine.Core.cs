@@ -30,16 +30,16 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Component =>
             EngineLoop.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, null);
+        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Clone(original, null, true, (position, rotation));
+            Clone(original, null, (position, rotation));
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            Clone(original, parent, true, (position, rotation));
+            Clone(original, parent, (position, rotation));
 
         // Clones the object tree with its components' serialized fields; references into the
         // cloned tree are pointed at the clones. Awake runs on the clones once all are in place.
-        static T Clone<T>(T original, Transform parent, bool placed, (Vector3 position, Quaternion rotation)? pose) where T : Object
+        static T Clone<T>(T original, Transform parent, (Vector3 position, Quaternion rotation)? pose) where T : Object
         {
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
@@ -49,7 +49,7 @@ namespace UnityEngine
                 CopyFields((Component)pair.Key, (Component)pair.Value, map);
             }
             copy.transform.SetParent(parent, false);
-            if (placed) {
+            if (pose != null) {
                 copy.transform.position = pose.Value.position;
                 copy.transform.rotation = pose.Value.rotation;
             }
