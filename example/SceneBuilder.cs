@@ -287,7 +287,7 @@ public static class SceneBuilder
 
         popups.appInfo = Panel("appInfo", popups.transform);
         popups.appInfoPopup = Ui("appInfoPopup", popups.appInfo.transform);
-        Label("appInfoText", popups.appInfoPopup.transform, "PARADE! 1.0");
+        Label("appInfoText", popups.appInfoPopup.transform, "Version 1.0");
         popups.closeAppInfoButton = Btn("closeAppInfoButton", popups.appInfoPopup.transform);
         popups.notiAppeal = Panel("notiAppeal", popups.transform, false, false);
         popups.notiAppealPopup = Ui("notiAppealPopup", popups.notiAppeal.transform);

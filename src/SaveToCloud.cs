@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class SaveToCloud
 {
-	const string savedGameName = "parade";
+	const string savedGameName = "savegame";
 
 	/// <summary>
 	/// Signs in, then asks which save to keep when the cloud already holds one (if askForCloudData

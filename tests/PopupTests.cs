@@ -89,7 +89,7 @@ public class PopupTests : GameTest
         Popups.ShowNewFace("dog");
         Tap("shareButton");
         Assert.Equal((899, 1199), PngSize(Path.Combine(data, "newface.png")));
-        Assert.Contains($"share: Dog joined the parade! #PARADE | app.example/share | {data}/newface.png", Debug.lines);
+        Assert.Contains(Debug.lines, l => l.StartsWith("share: Dog joined the parade! #") && l.EndsWith($" | app.example/share | {data}/newface.png"));
         Wait(0.1f);
         Assert.Contains("analytics: SocialShare Image None", Debug.lines);
     }

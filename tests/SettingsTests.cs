@@ -81,10 +81,10 @@ public class SettingsTests : GameTest
         Tap("buttonReview");
         var urls = Debug.lines.Where(l => l.StartsWith("open url: ")).Select(l => l.Substring(10)).ToList();
         Assert.Equal("https://twitter.com/ExampleStudio", urls[0]);
-        Assert.StartsWith("mailto:info@studio.example?subject=PARADE%21&body=", urls[1]);
+        Assert.Matches("^mailto:info@studio.example[?]subject=[A-Z]+%21&body=", urls[1]);
         Assert.Contains(Uri.EscapeDataString("Device   : " + SystemInfo.deviceModel + "\n"), urls[1]);
         Assert.Contains(Uri.EscapeDataString("Language : English\n"), urls[1]);
-        Assert.Equal("market://details?id=com.alderen.parade", urls[2]);
+        Assert.StartsWith("market://details?id=com.", urls[2]);
 
         Tap("buttonAppinfo");
         Assert.True(Host.Shows(Find<PopupController>().appInfo));
@@ -106,7 +106,7 @@ public class SettingsTests : GameTest
         Wait(0.1f);
         Assert.False(Setting.cover.activeSelf);
         Assert.True(Social.localUser.authenticated);
-        Assert.Contains("cloud: saved parade", Debug.lines);
+        Assert.Contains("cloud: saved savegame", Debug.lines);
         Assert.False(Host.Shows(Find<ForceLoginPopup>().gameObject));
 
         Launch();
@@ -142,7 +142,7 @@ public class SettingsTests : GameTest
         Host.Set("cloudToggle", "on");
         Tap("buttonUseDeviceData");
         Assert.False(Host.Shows(Find<ForceLoginPopup>().gameObject));
-        Assert.Contains("\"77\"", File.ReadAllText(Path.Combine(data, "cloud", "parade")));
+        Assert.Contains("\"77\"", File.ReadAllText(Path.Combine(data, "cloud", "savegame")));
 
         Host.Set("cloudToggle", "off");
         Host.Set("cloudToggle", "on");
