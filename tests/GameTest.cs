@@ -50,7 +50,9 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
-        Assert.Empty(EngineLoop.exceptions);
+        var thrown = EngineLoop.exceptions.ToList();
         EngineLoop.Reset();
+        if (Directory.Exists(data)) { Directory.Delete(data, true); }
+        Assert.Empty(thrown);
     }
 }
