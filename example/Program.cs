@@ -91,16 +91,18 @@ public static class Host
         return true;
     }
 
+    // Components of active objects, in the order of the scene's tree.
+    static IEnumerable<T> InScene<T>() => EngineLoop.Objects.Where(o => o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<T>());
+
     static T Visible<T>(string name, int n) where T : Component =>
-        EngineLoop.Objects.Where(o => o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<T>())
-            .Where(c => c.name == name && Shows(c.gameObject)).Skip(n - 1).FirstOrDefault();
+        InScene<T>().Where(c => c.name == name && Shows(c.gameObject)).Skip(n - 1).FirstOrDefault();
 
     /// <summary>The visible texts, buttons, values and gauges under each shown canvas, and the animators' last moves.</summary>
     public static string Show()
     {
         var text = new StringBuilder($"screen {Screen.width}x{Screen.height} at {Screen.dpi} dpi\n");
         string panel = null;
-        foreach (var go in EngineLoop.Objects.Where(o => o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)) {
+        foreach (var go in InScene<Transform>().Select(t => t.gameObject)) {
             var line = Describe(go);
             if (line == null || !Shows(go)) { continue; }
             var owner = go.GetComponentInParent<Canvas>().name;
