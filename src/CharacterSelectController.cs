@@ -38,6 +38,7 @@ public class CharacterSelectController : MonoBehaviour
     string[] playerIdPurchased;
     string[] playerIdFree;
     string[] memberId;
+    Tween hideTween;
     // ======================================
 
     // ======================================
@@ -75,6 +76,7 @@ public class CharacterSelectController : MonoBehaviour
 
     public void ShowCharacterSelect()
     {
+        hideTween?.Kill();
         // Starts at 90% scale and zero alpha so the tweens below fade and grow the popup in;
         // HideCharacterSelect tweens back to these values.
         GetComponent<Canvas>().enabled = true;
@@ -92,7 +94,7 @@ public class CharacterSelectController : MonoBehaviour
         DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0, 0.3f);
         // The canvas is disabled only after the scale tween ends, so the fade-out stays visible
         // for its full half second.
-        DOTween.To(() => popup.GetComponent<RectTransform>().localScale, size => popup.GetComponent<RectTransform>().localScale = size, Vector3.one * 0.9f, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => {
+        hideTween = DOTween.To(() => popup.GetComponent<RectTransform>().localScale, size => popup.GetComponent<RectTransform>().localScale = size, Vector3.one * 0.9f, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => {
             GetComponent<Canvas>().enabled = false;
         });
     }

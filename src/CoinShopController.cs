@@ -33,6 +33,7 @@ public class CoinShopController : MonoBehaviour
     GameObject adItem;
     GameManager gameManager;
     string oneceAnHour;
+    Tween hideTween;
     // ======================================
 
     // ======================================
@@ -61,6 +62,7 @@ public class CoinShopController : MonoBehaviour
 
     public void ShowCoinShop()
     {
+        hideTween?.Kill();
         GetComponent<Canvas>().enabled = true;
         popup.GetComponent<RectTransform>().localScale = Vector3.one * 0.9f;
 
@@ -162,7 +164,7 @@ public class CoinShopController : MonoBehaviour
     public void HideCoinShop()
     {
         DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0, 0.3f);
-        DOTween.To(() => popup.GetComponent<RectTransform>().localScale, size => popup.GetComponent<RectTransform>().localScale = size, Vector3.one * 0.9f, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => {
+        hideTween = DOTween.To(() => popup.GetComponent<RectTransform>().localScale, size => popup.GetComponent<RectTransform>().localScale = size, Vector3.one * 0.9f, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => {
             GetComponent<Canvas>().enabled = false;
         });
     }

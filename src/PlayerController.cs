@@ -169,7 +169,7 @@ public class PlayerController : MonoBehaviour {
 			if(animator != null) {
 				animator.SetFloat(hashSpeed, n);
 			}
-			});
+			}).AddTo(this);
 	}
 
 	IEnumerator DelayStart() {

@@ -50,6 +50,7 @@ public class PopupController : MonoBehaviour
 	public GameObject photoSuccessGO;
 	public GameObject appInfo;
 	public GameObject appInfoPopup;
+	Tween hideAppInfoTween;
 	public Button closeAppInfoButton;
 
 
@@ -303,6 +304,7 @@ public class PopupController : MonoBehaviour
 
 	public void ShowAppInfo()
 	{
+		hideAppInfoTween?.Kill();
 		appInfo.GetComponent<Canvas>().enabled = true;
 		// Set the start state first so each opening fades in from 0 and grows from 0.9.
 		appInfoPopup.GetComponent<RectTransform>().localScale = Vector3.one * 0.9f;
@@ -320,7 +322,7 @@ public class PopupController : MonoBehaviour
 		DOTween.To(() => appInfo.GetComponent<CanvasGroup>().alpha,
 				   (float size) => { appInfo.GetComponent<CanvasGroup>().alpha = size; },
 		           0, 0.3f);
-		DOTween.To(() => appInfoPopup.GetComponent<RectTransform>().localScale,
+		hideAppInfoTween = DOTween.To(() => appInfoPopup.GetComponent<RectTransform>().localScale,
 				   (Vector3 size) => { appInfoPopup.GetComponent<RectTransform>().localScale = size; },
 				   Vector3.one * 0.9f, 0.5f).SetEase(Ease.OutCubic)
 		       .OnComplete(() => 

@@ -28,6 +28,7 @@ public class ProfileController : MonoBehaviour
     public GameObject verticalLine;
     public GameObject horizontalLine;
     public GameObject preClearedLine;
+    Tween hideTween;
     // Use this for initialization
     void Start()
     {
@@ -67,6 +68,7 @@ public class ProfileController : MonoBehaviour
 
     public void ShowProfile()
     {
+        hideTween?.Kill();
         // Camera mode stays off while the profile is open, and HideProfile turns it back on.
         Camera.main.GetComponent<CameraController>().isCameraMode = false;
         DrawProfile();
@@ -132,7 +134,7 @@ public class ProfileController : MonoBehaviour
         
         // The canvas stays enabled until the 0.5 second fade completes, so the profile stays
         // visible while fading out.
-        DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0f, 0.5f).OnComplete(() => { gameObject.GetComponent<Canvas>().enabled = false; });
+        hideTween = DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0f, 0.5f).OnComplete(() => { gameObject.GetComponent<Canvas>().enabled = false; });
 
     }
     void DrawProfile()

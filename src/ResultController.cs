@@ -50,6 +50,7 @@ public class ResultController : MonoBehaviour
 	private int gotCoinNum = 0;
 	private int gotCoinInBattleNum = 0;
 	bool isShowingResult = false;
+	Tween foldTween;
 
 	LeaderBoard leaderBoard;
 	PointManager pointManager;
@@ -123,6 +124,7 @@ public class ResultController : MonoBehaviour
 
 	void OpenResult ()
 	{
+		foldTween?.Kill ();
 		isShowingResult = true;
 		GetComponent<Canvas>().enabled = true;
 		// On a parent shorter than 500 the panel fills the parent's height. Otherwise it uses a
@@ -149,7 +151,7 @@ public class ResultController : MonoBehaviour
 		isShowingResult = false;
 		// Sliding down by the panel's own height moves it fully out of view. The canvas is
 		// disabled only on completion so the slide stays visible.
-		DOTween.To (() => GetComponent<RectTransform> ().anchoredPosition, (Vector2 position) => { GetComponent<RectTransform> ().anchoredPosition = position; }, new Vector2 (0, - GetComponent<RectTransform>().sizeDelta.y), 0.5f)
+		foldTween = DOTween.To (() => GetComponent<RectTransform> ().anchoredPosition, (Vector2 position) => { GetComponent<RectTransform> ().anchoredPosition = position; }, new Vector2 (0, - GetComponent<RectTransform>().sizeDelta.y), 0.5f)
 			.SetEase (Ease.InCubic)
 			.OnComplete (() => GetComponent<Canvas>().enabled = false);
 		iconArrow.transform.DORotate (Vector3.forward * 180, 0.5f, RotateMode.Fast).SetEase (Ease.InOutCubic);

@@ -74,6 +74,8 @@ public class SettingController : MonoBehaviour
 
     public ScreenController screenController;
 
+    Tween hideTween;
+
     public PopupController popupController;
 
     private void Start()
@@ -304,6 +306,7 @@ public class SettingController : MonoBehaviour
 
     public void ShowSetting()
     {
+        hideTween?.Kill();
         GetComponent<Canvas>().enabled = true;
         cameraController.isCameraMode = false;
         // Alpha is reset to 0 before the half-second fade so the panel always fades in from
@@ -312,7 +315,7 @@ public class SettingController : MonoBehaviour
 
         if (PlayerPrefs.HasKey("saveInGooglePlay"))
         {
-            cloudToggle.isOn = PlayerPrefs.GetInt("saveInGooglePlay") == 1;
+            cloudToggle.SetIsOnWithoutNotify(PlayerPrefs.GetInt("saveInGooglePlay") == 1);
         }
 
         DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 1f, 0.5f);
@@ -322,7 +325,7 @@ public class SettingController : MonoBehaviour
     {
         // Canvas and camera mode are restored only after the fade completes, so the panel stays
         // visible while fading out.
-        DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0f, 0.5f).OnComplete(() =>
+        hideTween = DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0f, 0.5f).OnComplete(() =>
         {
             GetComponent<Canvas>().enabled = false;
             cameraController.isCameraMode = true;

@@ -35,6 +35,8 @@ public class StageSelectController : MonoBehaviour
 
     int selectedStageIndex;
 
+    Tween hideTween;
+
     private void Start()
     {
         resourceManager = Camera.main.GetComponent<ResourceManager>();
@@ -69,6 +71,7 @@ public class StageSelectController : MonoBehaviour
 
     public void ShowStageSelect()
     {
+        hideTween?.Kill();
         GetComponent<Canvas>().enabled = true;
 
         resourceManager = Camera.main.GetComponent<ResourceManager>();
@@ -169,7 +172,7 @@ public class StageSelectController : MonoBehaviour
 
     public void HideStageSelect()
     {
-        DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0f, 0.5f).OnComplete(() =>
+        hideTween = DOTween.To(() => GetComponent<CanvasGroup>().alpha, size => GetComponent<CanvasGroup>().alpha = size, 0f, 0.5f).OnComplete(() =>
         {
             gameObject.GetComponent<Canvas>().enabled = false;
         });

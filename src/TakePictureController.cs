@@ -56,6 +56,7 @@ public class TakePictureController : MonoBehaviour
     {
         // ReadPixels needs the frame fully rendered, so the read happens at the end of the frame.
         yield return new WaitForEndOfFrame();
+        Destroy(photoTexture);
 
         if (Screen.width < Screen.height)
         {

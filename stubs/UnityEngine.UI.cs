@@ -113,6 +113,7 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
+        public void SetIsOnWithoutNotify(bool value) => on = value;
     }
 
     public class Dropdown : Selectable

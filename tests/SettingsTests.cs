@@ -153,6 +153,21 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
+    public void SignInFromTheRankingShowsInSettingsWithoutANewLogin()
+    {
+        Launch();
+        Find<ResultController>().ShowResult(12, new[] { 2, 1, 3 }, 40, 5);
+        Wait(3);
+        Tap("rankingButton");
+        Find<ResultController>().HideResult();
+        Debug.lines.Clear();
+        Tap("settingButton");
+        Assert.True(Setting.cloudToggle.isOn);
+        Assert.False(Setting.cover.activeSelf);
+        Assert.DoesNotContain(Debug.lines, l => l.StartsWith("cloud:") || l.StartsWith("sound:"));
+    }
+
+    [Fact]
     public void RefusedSignInTurnsTheToggleOff()
     {
         OpenSettings();
