@@ -114,14 +114,14 @@ public class CharacterSelectController : MonoBehaviour
 
         // man
         float posYThisLine = 0;
-        GameObject objForSubTitle1 = Instantiate(subTitle, content.transform) as GameObject;
+        GameObject objForSubTitle1 = Instantiate(subTitle, content.transform);
         objForSubTitle1.GetComponent<RectTransform>().anchoredPosition = new Vector3(12, 0, 0);
         objForSubTitle1.GetComponent<Text>().text = LocalizationManager.instance.GetLocalizedValue("SUBTITLE_PEOPLE");
         var iap = Camera.main.GetComponent<GameManager>().iap;
 
         for (int i = 0; i < playerId.Length; ++i)
         {
-            GameObject playerItem = Instantiate(preCharacterItem, content.transform) as GameObject;
+            GameObject playerItem = Instantiate(preCharacterItem, content.transform);
             // Four columns with a 4 unit gap; for example i = 5 gives column 1 and row 1, so x = 8
             // + 1 * (width + 4) and y = -26 - 1 * (height + 4).
             float x = 8f + (i % 4) * (playerItem.GetComponent<RectTransform>().sizeDelta.x + 4);
@@ -157,14 +157,14 @@ public class CharacterSelectController : MonoBehaviour
         // animal
         posYThisLine -= 12;
         
-        GameObject objForSubTitle2 = Instantiate(subTitle, content.transform) as GameObject;
+        GameObject objForSubTitle2 = Instantiate(subTitle, content.transform);
         objForSubTitle2.GetComponent<RectTransform>().anchoredPosition = new Vector3(12, posYThisLine, 0);
         objForSubTitle2.GetComponent<Text>().text = LocalizationManager.instance.GetLocalizedValue("SUBTITLE_ANIMAL");
 
         float animalY = posYThisLine;
 
         for (int i = 0; i < memberId.Length; ++ i) { 
-            GameObject playerItem = Instantiate(preCharacterItem, content.transform) as GameObject;
+            GameObject playerItem = Instantiate(preCharacterItem, content.transform);
             float x = 8f + (i % 4) * (playerItem.GetComponent<RectTransform>().sizeDelta.x + 4);
             // Same grid as the players, shifted down by the end of the player grid plus the 12
             // unit gap.

@@ -96,7 +96,7 @@ public class CoinShopController : MonoBehaviour
         string adButtonText = isPossibleAd ? oneceAnHour : $"{timeToGetCoinAd.Minutes:D2}:{timeToGetCoinAd.Seconds:D2}";
 
         for (int i = 0; i < itemCount; ++i) {
-            GameObject item = Instantiate(coinShopItem, contents.transform) as GameObject;
+            GameObject item = Instantiate(coinShopItem, contents.transform);
             item.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -(coinShopItem.GetComponent<RectTransform>().sizeDelta.y + 4f) * i);
             item.GetComponent<CoinShopItem>().index = i;
             if (i != 0) {

@@ -288,7 +288,7 @@ public class PlayerController : MonoBehaviour {
 		// FastBeyond360 is needed; otherwise a rotation to ±360 would end where it started and not
 		// spin.
 		transform.DORotate(Vector3.up * n, 0.3f, RotateMode.FastBeyond360).SetEase(Ease.OutCubic);
-		var effect = Instantiate(halfTurnLineFX, transform.position, Quaternion.identity) as GameObject;
+		var effect = Instantiate(halfTurnLineFX, transform.position, Quaternion.identity);
 		effect.transform.parent = transform;
 		Destroy(effect, 0.2f);
 	}
