@@ -242,9 +242,7 @@ public class PopupController : MonoBehaviour
 
 	string MakeCapitalName(string id)
 	{
-		string name = id;
-		name = name.ToUpper();
-		return name;
+		return id.ToUpper();
 	}
 
 	public void ShowLoginPopup()
@@ -384,8 +382,7 @@ public class PopupController : MonoBehaviour
 		Texture2D texture = new Texture2D((int)(rect.width * resolution) - 1, (int)(rect.height * resolution) - 1);
 		texture.ReadPixels(new Rect(rect.x * resolution + 1, rect.y * resolution + 1, rect.width * resolution - 1, rect.height * resolution - 1), 0, 0);
 		texture.Apply();
-		byte[] bytes;
-		bytes = texture.EncodeToPNG();
+		byte[] bytes = texture.EncodeToPNG();
 		// The PNG bytes are kept, so the texture can be freed here.
 		Destroy(texture);
 

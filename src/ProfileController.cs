@@ -123,8 +123,7 @@ public class ProfileController : MonoBehaviour
             content.GetComponent<VerticalLayoutGroup>().childForceExpandWidth = true;
             content.GetComponent<VerticalLayoutGroup>().childForceExpandHeight = false;
         }
-        var pInfo = Camera.main.GetComponent<PointManager>().CoinOwned;
-        ownedCoinBottomBar.text = pInfo.ToString();
+        ownedCoinBottomBar.text = Camera.main.GetComponent<PointManager>().CoinOwned.ToString();
     }
 
     public void HideProfile()
@@ -163,8 +162,7 @@ public class ProfileController : MonoBehaviour
         if (index != -1)
         {
             profileImage.sprite = rManager.GetImagePlayers()[index];
-            var nameTemp = rManager.GetNamePlayers()[index];
-            var name = LocalizationManager.instance.GetLocalizedValue(nameTemp);
+            var name = LocalizationManager.instance.GetLocalizedValue(rManager.GetNamePlayers()[index]);
             // This capitalises the first letter of the localized name, so an empty name would
             // throw here.
             nameLabel.text = char.ToUpper(name[0]) + name.Substring(1);
@@ -172,8 +170,7 @@ public class ProfileController : MonoBehaviour
         else
         {
             profileImage.sprite = rManager.GetSpriteMemberDictionary()[id];
-            var nameTemp = rManager.GetNameMemberDictionary()[id];
-            var name = LocalizationManager.instance.GetLocalizedValue(nameTemp);
+            var name = LocalizationManager.instance.GetLocalizedValue(rManager.GetNameMemberDictionary()[id]);
             nameLabel.text = char.ToUpper(name[0]) + name.Substring(1);
         }
     }

@@ -201,10 +201,9 @@ public class ResultController : MonoBehaviour
 		gotCoinNum = coinNum + trickPoint;
 		gotCoinInBattleNum = coinNum;
 
-		var endValue = memberNum;
 		var mNum = 0;
 		var totalPoint = trickPoint + coinNum;
-		DOTween.To (() => mNum, (int n) => { mNum = n; }, endValue, 0.3f)
+		DOTween.To (() => mNum, (int n) => { mNum = n; }, memberNum, 0.3f)
 			.SetEase (Ease.Linear)
 			.OnUpdate (() => membersNum.text = mNum.ToString ());
 
