@@ -22,7 +22,7 @@ public class StageInfoController : MonoBehaviour {
 		// Adds one minute so the shown hours and minutes round up, e.g. 1h 59m 30s shows as 2h 0m
 		// rather than 1h 59m.
 		span = span + TimeSpan.FromMinutes(1);
-		string key2 = LocalizationManager.instance.GetLocalizedValue("STAGE_UNTIL_TIME");
-		this.timeUntil.text = string.Format(key2, (int)span.TotalHours, span.Minutes);
+		string format = LocalizationManager.instance.GetLocalizedValue("STAGE_UNTIL_TIME");
+		this.timeUntil.text = string.Format(format, (int)span.TotalHours, span.Minutes);
 	}
 }
